@@ -29,10 +29,10 @@ namespace AutoNosh
 
             if (AutoNoshPlugin.NotifyExpiring.Value)
             {
-                foreach (var food in activeFoods)
+                foreach (var active in activeFoods)
                 {
-                    if (IsDueForReplacement(food) && WarnedExpiring.Add(food))
-                        player.Message(MessageHud.MessageType.Center, $"AutoNosh: {food.m_item.m_shared.m_name} is running low");
+                    if (IsDueForReplacement(active) && WarnedExpiring.Add(active))
+                        player.Message(MessageHud.MessageType.Center, $"AutoNosh: {active.m_item.m_shared.m_name} is running low");
                 }
             }
 

@@ -4,6 +4,46 @@ using System.Collections.Generic;
 namespace AutoNosh
 {
     /// <summary>
+    /// The food loadouts the selector cycles through, in declaration order.
+    /// </summary>
+    internal enum FoodProfile
+    {
+        None,
+        Balanced,
+        Health3,
+        Stamina3,
+        Eitr3,
+        Health2_Stamina1,
+        Health2_Eitr1,
+        Stamina2_Health1,
+        Stamina2_Eitr1,
+        Eitr2_Health1,
+        Eitr2_Stamina1,
+        Health1_Stamina1_Eitr1
+    }
+
+    internal enum FoodStatKind
+    {
+        Health,
+        Stamina,
+        Eitr,
+        Balanced
+    }
+
+    /// <summary>
+    /// The order in which stat types are tried when no composition slot can be filled.
+    /// </summary>
+    internal enum FallbackPriority
+    {
+        HealthStaminaEitr,
+        HealthEitrStamina,
+        StaminaHealthEitr,
+        StaminaEitrHealth,
+        EitrHealthStamina,
+        EitrStaminaHealth
+    }
+
+    /// <summary>
     /// Per-stat multipliers used by Score; larger means that stat counts for more.
     /// </summary>
     internal readonly struct FoodWeights
