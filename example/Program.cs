@@ -31,12 +31,17 @@ while ((line = Console.ReadLine()) != null)
             for (int i = 0; i < (int)Number(1); i++)
                 Frame();
             break;
+        case "press":
+            Input.KeyDownThisFrame = Enum.Parse<KeyCode>(words[1], true);
+            Frame();
+            Input.KeyDownThisFrame = KeyCode.None;
+            break;
         case "status":
             Console.WriteLine("  foods: " + string.Join(", ", player.GetFoods().Select(f => $"{f.m_item.m_shared.m_name} {f.m_time:0}s left")));
             Console.WriteLine("  inventory: " + string.Join(", ", player.GetInventory().GetAllItems().Select(i => $"{i.m_shared.m_name} x{i.m_stack}")));
             break;
         default:
-            Console.WriteLine($"  unknown command; use give NAME HEALTH STAMINA EITR BURN_SECONDS COUNT, wait SECONDS, status");
+            Console.WriteLine($"  unknown command; use give NAME HEALTH STAMINA EITR BURN_SECONDS COUNT, wait SECONDS, press KEY, status");
             break;
     }
 }

@@ -21,6 +21,8 @@ namespace AutoNosh
         internal static ConfigEntry<bool> NotifyExpiring;
         internal static ConfigEntry<bool> NotifyNextFood;
         internal static ConfigEntry<bool> VerboseLogging;
+        internal static ConfigEntry<KeyCode> ProfileSelectorKey;
+        internal static ConfigEntry<float> AfkPauseSeconds;
 
         private static ManualLogSource _log;
 
@@ -46,11 +48,27 @@ namespace AutoNosh
             NotifyNextFood = Config.Bind("Notifications", nameof(NotifyNextFood), true,
                 "Name the food that follows in the low-stock warning.");
             VerboseLogging = Config.Bind("Debug", nameof(VerboseLogging), false, "Write each auto-eat to the log.");
+            ProfileSelectorKey = Config.Bind("Food", nameof(ProfileSelectorKey), KeyCode.F8,
+                "Key that switches FoodProfileConfig to the next profile.");
+            AfkPauseSeconds = Config.Bind("Food", nameof(AfkPauseSeconds), 300f,
+                "Stop auto-eating after this many seconds without input; zero or less turns the pause off.");
         }
 
         internal void Update()
         {
             var player = Player.m_localPlayer;
+            if (Input.GetKeyDown(ProfileSelectorKey.Value))
+            {
+                FoodProfileConfig.Value = FoodProfiles.Next(FoodProfileConfig.Value);
+                player?.Message(MessageHud.MessageType.Center, $"AutoNosh: profile {FoodProfileConfig.Value}");
+            }
+
+            if (Input.anyKey)
+                AfkTracker.NoteActivity();
+            // A player who is away is not fed, so food is not used up while nobody plays.
+            if (AfkPauseSeconds.Value > 0f && AfkTracker.IdleSeconds >= AfkPauseSeconds.Value)
+                return;
+
             if (player != null)
                 FoodAutoEater.TryAutoEat(player);
         }

@@ -25,6 +25,7 @@ namespace AutoNosh.Tests
             Plugin.Awake();
             Player.m_localPlayer = Player;
             Time.time = 0f;
+            AfkTracker.NoteActivity();
         }
 
         internal static ItemDrop.ItemData Item(string name, float health, float stamina, float eitr, float burn = 100f, int count = 1)
@@ -53,6 +54,14 @@ namespace AutoNosh.Tests
                 Plugin.Update();
             }
             return _output.ToString();
+        }
+
+        /// <summary>One frame with the key down.</summary>
+        internal string Press(KeyCode key)
+        {
+            Input.KeyDownThisFrame = key;
+            try { return Run(1); }
+            finally { Input.KeyDownThisFrame = KeyCode.None; }
         }
 
         internal string[] FoodNames() => Array.ConvertAll(Player.GetFoods().ToArray(), f => f.m_item.m_shared.m_name);

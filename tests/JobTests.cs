@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 namespace AutoNosh.Tests
@@ -141,6 +142,40 @@ namespace AutoNosh.Tests
             Assert.DoesNotContain("Auto-ate", game.Run(1));
             AutoNoshPlugin.VerboseLogging.Value = true;
             Assert.Contains("[Info   :AutoNosh] Auto-ate Bread (profile None, normal pick: True)", game.Run(1));
+        }
+
+        [Fact]
+        public void Selector_KeyCyclesTheProfileBackToNone_AndTheNextMealFollowsIt()
+        {
+            using var game = new Game();
+            Assert.Contains("AutoNosh: profile Balanced", game.Press(KeyCode.F8));
+            game.Press(KeyCode.F8);
+            game.Press(KeyCode.W);
+            game.Press(KeyCode.F8);
+            Assert.Equal(FoodProfile.Stamina3, AutoNoshPlugin.FoodProfileConfig.Value);
+            game.Give("Jerky", 40, 15, 0);
+            game.Give("Bread", 20, 60, 0);
+            Assert.Contains("eating Bread", game.Run(1));
+            for (int i = 0; i < 8; i++)
+                game.Press(KeyCode.F8);
+            Assert.Contains("AutoNosh: profile None", game.Press(KeyCode.F8));
+        }
+
+        [Fact]
+        public void AfkPause_NoEatingFromTheIdleLimitUntilInputComes()
+        {
+            using var game = new Game();
+            AutoNoshPlugin.AfkPauseSeconds.Value = 10;
+            game.Run(8);
+            game.Give("Jerky", 40, 15, 0);
+            game.Give("Bread", 20, 60, 0);
+            Assert.Contains("eating Jerky", game.Run(1));
+            Assert.Empty(game.Run(5));
+            Assert.Contains("eating Bread", game.Press(KeyCode.W));
+            game.Run(12);
+            AutoNoshPlugin.AfkPauseSeconds.Value = 0;
+            game.Give("Mushroom", 10, 10, 40);
+            Assert.Contains("eating Mushroom", game.Run(1));
         }
     }
 }
