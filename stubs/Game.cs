@@ -89,14 +89,14 @@ public class Player
     /// </summary>
     public bool ConsumeItem(Inventory inventory, ItemDrop.ItemData item, bool checkWorldLevel)
     {
-        var same = _foods.FirstOrDefault(f => f.m_item.m_shared.m_name == item.m_shared.m_name);
-        var replaced = _foods.Where(f => f.CanEatAgain()).OrderBy(f => f.m_time).FirstOrDefault();
-        if (same != null ? !same.CanEatAgain() : _foods.Count >= FoodSlots && replaced == null) return false;
+        // The slot the food goes in: its own, else none while one is free, else the replaced food's.
+        var old = _foods.FirstOrDefault(f => f.m_item.m_shared.m_name == item.m_shared.m_name)
+            ?? (_foods.Count < FoodSlots ? null : _foods.Where(f => f.CanEatAgain()).OrderBy(f => f.m_time).FirstOrDefault());
+        if (old == null ? _foods.Count >= FoodSlots : !old.CanEatAgain()) return false;
         if (!inventory.RemoveOneItem(item)) return false;
 
         // A new Food in the old one's slot, also for the same food: each meal is its own object.
         var eaten = new Food { m_item = item, m_time = item.m_shared.m_foodBurnTime };
-        var old = same ?? (_foods.Count >= FoodSlots ? replaced : null);
         if (old != null)
             _foods[_foods.IndexOf(old)] = eaten;
         else
