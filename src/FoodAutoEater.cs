@@ -24,8 +24,9 @@ namespace AutoNosh
         {
             var activeFoods = player.GetFoods();
 
-            // Forget warnings for food that is no longer active; all objects when none are.
-            WarnedExpiring.IntersectWith(activeFoods);
+            // Forget warnings for food that is no longer active or no longer due, as a refreshed
+            // food keeps its object; all objects when none are.
+            WarnedExpiring.IntersectWith(activeFoods.Where(IsDueForReplacement));
 
             if (AutoNoshPlugin.NotifyExpiring.Value)
             {

@@ -95,7 +95,13 @@ public class Player
         if (old == null ? _foods.Count >= FoodSlots : !old.CanEatAgain()) return false;
         if (!inventory.RemoveOneItem(item)) return false;
 
-        // A new Food in the old one's slot, also for the same food: each meal is its own object.
+        // The same food keeps its Food object and starts its time over; another food gets a new one.
+        if (old != null && old.m_item.m_shared.m_name == item.m_shared.m_name)
+        {
+            old.m_item = item;
+            old.m_time = item.m_shared.m_foodBurnTime;
+            return true;
+        }
         var eaten = new Food { m_item = item, m_time = item.m_shared.m_foodBurnTime };
         if (old != null)
             _foods[_foods.IndexOf(old)] = eaten;

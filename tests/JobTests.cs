@@ -53,7 +53,7 @@ namespace AutoNosh.Tests
             Assert.Contains("AutoNosh: Bread is running low", refill);
             Assert.Contains("AutoNosh: eating Bread", refill);
             Assert.Equal(100f, game.Player.GetFoods()[1].m_time);
-            // The new meal runs low with no Bread left: warned once while it stays due.
+            // The refreshed Bread runs low again with no Bread left: warned again, once while it stays due.
             Assert.Equal(1, Count(game.Run(90), "Bread is running low"));
         }
 
