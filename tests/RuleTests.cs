@@ -2,7 +2,7 @@ using Xunit;
 
 namespace AutoNosh.Tests
 {
-    /// <summary>The rules that the jobs rest on.</summary>
+    /// <summary>The food rules that the plug-in's behaviour rests on.</summary>
     public class RuleTests
     {
         [Fact]

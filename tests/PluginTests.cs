@@ -4,8 +4,8 @@ using Xunit;
 
 namespace AutoNosh.Tests
 {
-    /// <summary>One test a job of the scope, each run from Awake and Update.</summary>
-    public class JobTests
+    /// <summary>The plug-in's behaviour, each run from Awake and Update.</summary>
+    public class PluginTests
     {
         internal static int Count(string text, string part) => text.Split(part).Length - 1;
 
