@@ -213,7 +213,7 @@ namespace AutoNosh
         }
 
         /// <summary>
-        /// Display name of a stat need, used in chat messages.
+        /// Display name of a stat need, used in the on-screen messages.
         /// </summary>
         internal static string StatKindName(FoodStatKind kind)
         {
